@@ -6,8 +6,6 @@ using System.Data.SqlClient;
 using Infragistics.Win.UltraWinTabControl;
 using Infragistics.Win.UltraWinGrid;
 using System.Runtime.Remoting.Messaging;
-using CodeUpdateLib;
-using UpdaterDll;
 using System.Diagnostics; 
 using System.IO;
 namespace SelfUpdater
@@ -41,7 +39,7 @@ namespace SelfUpdater
 				{
 					foreach(FileInfo exeFileTo in dllFiles) 
 					{
-						if(exeFileTo.ToString().Trim() != chk.Trim())
+						if(exeFileTo.Name.Trim() != chk.Trim())
 							continue;
 				
 						keys[0] = exeFileTo.Name;
@@ -56,7 +54,7 @@ namespace SelfUpdater
 		
 					foreach(FileInfo exeFileTo in exeFiles) 
 					{
-                         if(exeFileTo.ToString().Trim() != chk.Trim())
+                         if(exeFileTo.Name.Trim() != chk.Trim())
 							continue;
 
 						keys[0] = exeFileTo.Name;
@@ -119,7 +117,7 @@ namespace SelfUpdater
                     // install dll files first
                     foreach (FileInfo exeFileTo in dllFiles)
                     {
-                        if (exeFileTo.ToString().Trim() != chk.Trim())
+                        if (exeFileTo.Name.Trim() != chk.Trim())
                             continue;
 
                         keys[0] = exeFileTo.Name;
@@ -161,7 +159,7 @@ namespace SelfUpdater
                     // install exe files 
                     foreach (FileInfo exeFileTo in exeFiles)
                     {
-                        if (exeFileTo.ToString().Trim() != chk.Trim())
+                        if (exeFileTo.Name.Trim() != chk.Trim())
                             continue;
 
                         keys[0] = exeFileTo.Name;

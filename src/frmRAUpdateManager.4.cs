@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.IO;
 
-using CodeUpdateLib;
 using SelfUpdater.DBHelper;
 using SelfUpdater.Ini;
 
@@ -50,20 +49,10 @@ namespace SelfUpdater
 
 		private delegate void EnableControlDelegate(bool bEnable);
 		private delegate void ShowChkbox(bool bVisible);
-		private delegate void ChangeNextLbl();
 
-		public delegate void HttpDownloadFileDoneDelegate(string Filename);
-		public delegate void HttpReceiveFilePercentDelegate(int bytesReceive);
 		public delegate void HttpFileDownloadedDelegate(string Filename);
-		public delegate void HttpErroMessageDelegate(string Message);
 		public delegate void UpdateFile();
 		public delegate void WaitProcessDelegate();
-		public delegate void WsProceesStatusDelegate(bool Sucess, string Message);
-		public delegate void CheckingFilesDelegate(int numFiles);
-		public delegate void CheckLocalFilesDelegate(bool Start, int totalFiles, string Message);
-		delegate void PerformProgressBar();
-
-		internal delegate void deleTask();
 
 		/// <summary>
 		/// Completion callback for an asynchronous download. AsyncState must be a CallbackObj.

@@ -57,7 +57,7 @@ namespace SelfUpdater
 		internal long nContentLen=0;
 		internal string _errormsg="";
 		internal int nFileCount=0;
-		internal string downDir="";
+		internal string downDir=System.AppDomain.CurrentDomain.BaseDirectory + "\\";
 		internal string downCodeDir="";
 		internal string getDir="";
         private Common Common = new Common();
@@ -70,6 +70,15 @@ namespace SelfUpdater
 		internal string URLAsm = "";
 		internal string URLXML = "";
 		internal string  SystemXMLFileName = "";
+		private string errMsg = "";
+		private HttpReceiveFilePercentDelegate a;
+		private HttpDownloadFileDoneDelegate c;
+		private HttpDownloadFileDoneDelegate d;
+		private HttpErroMessageDelegate f;
+		private CheckLocalFilesDelegate g;
+		private CheckingFilesDelegate h;
+		private WsProceesStatusDelegate i;
+		private UpdateFile j;
 
 		#region *** Event handlers ***
 		public event HttpReceiveFilePercentDelegate OnHttpReceiveFileEvent{
@@ -131,6 +140,10 @@ namespace SelfUpdater
 
 		public frmRAUpdateManager(){
 			InitializeComponent();
+			OnHttpFileStartDownloadEvent += new HttpDownloadFileDoneDelegate(fpbar.OnFileStart);
+			OnHttpReceiveFileEvent += new HttpReceiveFilePercentDelegate(fpbar.OnReceiveFile);
+			OnHttpFileDownloadedEvent += new HttpDownloadFileDoneDelegate(fpbar.OnFileDone);
+			OnHttpErroMessageEvent += new HttpErroMessageDelegate(fpbar.OnError);
 		}
 
 		[STAThread]
@@ -164,6 +177,9 @@ namespace SelfUpdater
 
             URLAsm = System.Configuration.ConfigurationSettings.AppSettings["AssembliesURL"];
             URLXML = System.Configuration.ConfigurationSettings.AppSettings["XMLURL"];
+			string sConfigMsg = Initialize_Configuration();
+			if (sConfigMsg != "") MessageBox.Show(sConfigMsg, sApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+			ListSystem();
 
 			SystemID = "UPMGR";
 			SysBased = "WIN";

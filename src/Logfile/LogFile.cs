@@ -33,7 +33,7 @@ namespace SelfUpdater.Logfile
 				string s;
 				s=DateTime.Today.Date.ToShortDateString();
 				s = s.Replace("/","");
-				FileName = FileName.Replace(".log","Event_" + s + ".log");
+				FileName = FileName.Replace(".log","_" + s + ".log");
 				fFile= new FileStream(FileName,FileMode.Append,FileAccess.Write,FileShare.ReadWrite);			
 				lOpen = true;
 			}

@@ -259,12 +259,12 @@ namespace SelfUpdater
                 else
                 {
                     e.Layout.Bands[0].Columns["dllname"].Header.Caption = "Dll Name";
-                    e.Layout.Bands[0].Columns["dllversion"].Header.Caption = "Version";
-                    e.Layout.Bands[0].Columns["dlldate"].Header.Caption = "Download Date";
+                    e.Layout.Bands[0].Columns["major"].Header.Caption = "Version";
+                    e.Layout.Bands[0].Columns["ServerLastUpdate"].Header.Caption = "Download Date";
                     e.Layout.Bands[0].Columns["dllname"].Width = 160;
-                    e.Layout.Bands[0].Columns["dllversion"].Width = 100;
-                    e.Layout.Bands[0].Columns["dlldate"].Format = "dd/MMM/yyyy";
-                    ugGrid.DisplayLayout.Bands[0].Columns["dlldate"].CellAppearance.TextHAlign = Infragistics.Win.HAlign.Center;
+                    e.Layout.Bands[0].Columns["major"].Width = 100;
+                    e.Layout.Bands[0].Columns["ServerLastUpdate"].Format = "dd/MMM/yyyy";
+                    ugGrid.DisplayLayout.Bands[0].Columns["ServerLastUpdate"].CellAppearance.TextHAlign = Infragistics.Win.HAlign.Center;
                     // This branch adds no groups, so null is passed and the checkbox column is
                     // left ungrouped.
                     CreateColumnChkBox(e, band: null);

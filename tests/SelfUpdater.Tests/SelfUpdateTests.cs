@@ -1,0 +1,148 @@
+// Tests of the jobs after the start check: self-update, applying downloaded files, View Version, Cancel, Select All,
+// and the rules of the downloads and the log.
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Infragistics.Win.UltraWinGrid;
+using Infragistics.Win.UltraWinTabControl;
+using SelfUpdater.Logfile;
+using Xunit;
+using static SelfUpdater.Tests.TestProgram;
+
+namespace SelfUpdater.Tests
+{
+	public class SelfUpdateTests
+	{
+		[Fact]
+		public void AHigherUpdaterOnTheServerIsDownloadedIntoPatchTempAndThePatcherStarted()
+		{
+			if (RunInProgramFolder(this)) return;
+			ServerHolds("UPMGR", "SelfUpdater.dll", "xunit.core.dll");
+			using (FormHost host = new FormHost())
+			{
+				Assert.True(WaitFor(() => host.Ended));
+				Assert.Equal(File.ReadAllBytes(Path.Combine(ServerDir, "Assemblies", "UPMGR", "SelfUpdater.dll")), File.ReadAllBytes(Path.Combine(Dir, "PATCH_TEMP", "SelfUpdater.dll")));
+				Assert.False(File.Exists(Path.Combine(Dir, "PATCH_TEMP", "SelfUpdater.dll.jdw")));
+				Assert.Equal("SelfUpdater.dll", ((UltraGrid)Field(host.Form, "ugListing")).Rows.Single().Cells["dllname"].Value);
+				Assert.Equal("Downloaded", ((UltraGrid)Field(host.Form, "ugGrid")).Rows.Single().Cells["Status"].Value);
+				Assert.True(WaitFor(() => File.Exists(Path.Combine(Dir, "patcher.log"))));
+				Assert.Contains("RA_Patch.exe started", File.ReadAllText(Path.Combine(Dir, "patcher.log")));
+			}
+		}
+
+		[Fact]
+		public void ApplyingWithoutRetrievingBacksUpTheOldFileAndMovesTheDownloadedOneIntoTheSystemFolder()
+		{
+			if (RunInProgramFolder(this)) return;
+			string system = Directory.CreateDirectory(Path.Combine(Dir, "system")).FullName;
+			File.WriteAllText(Path.Combine(system, "Tool.exe"), "old");
+			Directory.CreateDirectory(Path.Combine(Dir, "PATCH_TEMP"));
+			File.WriteAllText(Path.Combine(Dir, "PATCH_TEMP", "Tool.exe"), "new");
+			ServerHolds("RASYS", "Tool.exe", "RA_Patch.exe");
+			string ini = WriteIni("[GENERAL]\nAC=AC001\n[SYSTEM]\nName=RA System\nID=RASYS\nSystemDirectory=" + system + "\n");
+			using (FormHost host = new FormHost(f => f.CDINI_Path = ini))
+			{
+				Assert.True(host.Said("No update RA Update Manager."));
+				host.Do(f =>
+				{
+					((UltraTabControl)Field(f, "uTab")).Tabs[4].Selected = true;
+					((DataGridView)((UltraGrid)Field(f, "ugSystem")).Controls[0]).Rows[0].Selected = true;
+				});
+				host.Click("btnNext");
+				host.Do(f => ((RadioButton)Field(f, "rdSystemUpdate")).Checked = true);
+				host.Click("btnNext");
+				host.Do(f => ((CheckBox)Field(f, "chkRetrieve")).Checked = false);
+				host.Click("btnNext");
+				Assert.True(WaitFor(() => host.Ended));
+			}
+			Assert.Equal("new", File.ReadAllText(Path.Combine(system, "Tool.exe")));
+			Assert.Equal("old", File.ReadAllText(Path.Combine(Dir, "BACKUP", "Tool.exe")));
+			Assert.Contains("<dllname>Tool.exe</dllname>", File.ReadAllText(Path.Combine(Dir, "RASYS.xml")));
+		}
+
+		[Fact]
+		public void ViewVersionListsTheRecordedComponents()
+		{
+			if (RunInProgramFolder(this)) return;
+			using (FormHost host = new FormHost())
+			{
+				Assert.True(host.Said("No update RA Update Manager."));
+				host.Do(f => ((RadioButton)Field(f, "rdViewVersion")).Checked = true);
+				host.Click("btnNext");
+				Assert.Equal(2, host.Do(f => ((UltraTabControl)Field(f, "uTab")).SelectedTab.Index));
+				UltraGridRow row = host.Do(f => ((UltraGrid)Field(f, "ugGrid")).Rows.Single());
+				Assert.Equal(new[] { "UPMGR", "SelfUpdater.dll", "1", "0" }, new[] { "systemid", "dllname", "major", "revision" }.Select(c => row.Cells[c].Text).ToArray());
+			}
+		}
+
+		[Fact]
+		public void CancelDeletesTheDownloadedXmlFilesAndExits()
+		{
+			if (RunInProgramFolder(this)) return;
+			using (FormHost host = new FormHost())
+			{
+				Assert.True(host.Said("No update RA Update Manager."));
+				Assert.NotEmpty(Directory.GetFiles(Path.Combine(Dir, "XML")));
+				host.Click("btnCancel");
+				Assert.True(WaitFor(() => host.Ended));
+				Assert.Empty(Directory.GetFiles(Path.Combine(Dir, "XML")));
+			}
+		}
+
+		[Fact]
+		public void SelectAllTicksAndUnticksEveryRow()
+		{
+			if (RunInProgramFolder(this)) return;
+			frmRAUpdateManager f = new frmRAUpdateManager();
+			DataTable dt = new DataTable("SYSTEMDLL");
+			foreach (string c in new[] { "systemid", "dllname", "smajor", "sminor", "sbuild", "srevision" }) dt.Columns.Add(c, typeof(string));
+			dt.Columns.Add("datemodify", typeof(DateTime));
+			dt.Columns.Add("ServerLastUpdate", typeof(DateTime));
+			dt.Rows.Add("UPMGR", "A.dll", "1", "0", "0", "0", DateTime.Today, DateTime.Today);
+			dt.Rows.Add("UPMGR", "B.dll", "1", "0", "0", "0", DateTime.Today, DateTime.Today);
+			Call(f, "BindGridData", dt, "SYSTEMUPDATE", true);
+			UltraGrid grid = (UltraGrid)Field(f, "ugGrid");
+			CheckBox all = (CheckBox)Field(f, "chkAll");
+			grid.Rows[0].Cells["chkbox"].Value = false;
+			all.Checked = true;
+			Assert.All(grid.Rows, r => Assert.Equal(true, r.Cells["chkbox"].Value));
+			all.Checked = false;
+			Assert.All(grid.Rows, r => Assert.Equal(false, r.Cells["chkbox"].Value));
+		}
+
+		[Fact]
+		public void ADoneDownloadLosesItsJdwNameAndAFailedOneLeavesItsMessage()
+		{
+			if (RunInProgramFolder(this)) return;
+			Directory.CreateDirectory(Path.Combine(ServerDir, "XML"));
+			File.WriteAllText(Path.Combine(ServerDir, "XML", "X.xml"), "<x />");
+			frmRAUpdateManager f = new frmRAUpdateManager();
+			Call(f, "StartXMLHttpDownload", "X.xml", "http://127.0.0.1:8091/XML");
+			Assert.True(WaitFor(() => File.Exists(Path.Combine(Dir, "XML", "X.xml"))));
+			Assert.False(File.Exists(Path.Combine(Dir, "XML", "X.xml.jdw")));
+			Assert.Equal("", f.GetErrorMessage);
+
+			Call(f, "StartXMLHttpDownload", "Missing.xml", "http://127.0.0.1:8091/XML");
+			Assert.True(WaitFor(() => f.GetErrorMessage.Contains("404")));
+		}
+
+		[Fact]
+		public void LogFileNamesItsFileByDateAndWritesALineACall()
+		{
+			if (RunInProgramFolder(this)) return;
+			Directory.CreateDirectory(Path.Combine(Dir, "Log"));
+			LogFile log = new LogFile();
+			log.LogFilename = Dir + "\\Log\\Event.log";
+			Assert.True(log.OpenLogFile());
+			Assert.True(log.WriteToLog("first"));
+			Assert.True(log.WriteToLog("second"));
+			Assert.True(log.CloseLogFile());
+			string text = File.ReadAllText(Path.Combine(Dir, "Log", "Event_" + DateTime.Today.ToShortDateString().Replace("/", "") + ".log"));
+			Assert.Equal(2, text.Count(c => c == '\n'));
+			Assert.Contains(",first", text);
+			Assert.Contains(",second", text);
+		}
+	}
+}

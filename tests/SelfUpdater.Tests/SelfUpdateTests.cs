@@ -71,7 +71,7 @@ namespace SelfUpdater.Tests
 				Assert.True(host.Said("No update RA Update Manager."));
 				host.Do(f => ((RadioButton)Field(f, "rdViewVersion")).Checked = true);
 				host.Click("btnNext");
-				Assert.Equal(2, host.Do(f => ((UltraTabControl)Field(f, "uTab")).SelectedTab.Index));
+				Assert.Equal(2, host.Tab);
 				UltraGridRow row = host.Do(f => ((UltraGrid)Field(f, "ugGrid")).Rows.Single());
 				Assert.Equal(new[] { "UPMGR", "SelfUpdater.dll", "1", "0" }, new[] { "systemid", "dllname", "major", "revision" }.Select(c => row.Cells[c].Text).ToArray());
 			}
@@ -96,12 +96,7 @@ namespace SelfUpdater.Tests
 		{
 			if (RunInProgramFolder(this)) return;
 			frmRAUpdateManager f = new frmRAUpdateManager();
-			DataTable dt = new DataTable("SYSTEMDLL");
-			foreach (string c in new[] { "systemid", "dllname", "smajor", "sminor", "sbuild", "srevision" }) dt.Columns.Add(c, typeof(string));
-			dt.Columns.Add("datemodify", typeof(DateTime));
-			dt.Columns.Add("ServerLastUpdate", typeof(DateTime));
-			dt.Rows.Add("UPMGR", "A.dll", "1", "0", "0", "0", DateTime.Today, DateTime.Today);
-			dt.Rows.Add("UPMGR", "B.dll", "1", "0", "0", "0", DateTime.Today, DateTime.Today);
+			DataTable dt = SystemUpdateTests.Merged(new object[] { "A.dll", "1.0.0.0" }, new object[] { "B.dll", "1.0.0.0" });
 			Call(f, "BindGridData", dt, "SYSTEMUPDATE", true);
 			UltraGrid grid = (UltraGrid)Field(f, "ugGrid");
 			CheckBox all = (CheckBox)Field(f, "chkAll");

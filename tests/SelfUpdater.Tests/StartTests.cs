@@ -17,7 +17,7 @@ namespace SelfUpdater.Tests
 				Assert.Equal("Version 1.0.0.0", host.Do(f => ((Label)Field(f, "lblVersion")).Text));
 				Assert.False(host.Do(f => ((Form)Field(f, "fpbar")).Visible));
 				Assert.True(host.Do(f => f.Visible));
-				Assert.Equal(0, host.Do(f => ((Infragistics.Win.UltraWinTabControl.UltraTabControl)Field(f, "uTab")).SelectedTab.Index));
+				Assert.Equal(0, host.Tab);
 			}
 		}
 	}

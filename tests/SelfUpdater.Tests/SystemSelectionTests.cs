@@ -31,7 +31,7 @@ namespace SelfUpdater.Tests
 				host.Do(f => ((DataGridView)systems.Controls[0]).Rows[1].Selected = true);
 				host.Click("btnNext");
 				Assert.Equal("SYS2", host.Do(f => Field(f, "SystemID")));
-				Assert.Equal(0, host.Do(f => ((UltraTabControl)Field(f, "uTab")).SelectedTab.Index));
+				Assert.Equal(0, host.Tab);
 			}
 		}
 

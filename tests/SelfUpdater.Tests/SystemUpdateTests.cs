@@ -23,17 +23,17 @@ namespace SelfUpdater.Tests
 				host.Do(f => { ((RadioButton)Field(f, "rdSystemUpdate")).Checked = true; f.CDINI_Path = Dir + "\\missing.INI"; });
 				host.Click("btnNext");
 				Assert.True(host.Said("'CD.ini' is missing. Update abort."));
-				Assert.Equal(0, host.Do(f => ((UltraTabControl)Field(f, "uTab")).SelectedTab.Index));
+				Assert.Equal(0, host.Tab);
 
 				host.Do(f => f.CDINI_Path = Dir + "\\CD.INI");
 				host.Click("btnNext");
-				Assert.Equal(1, host.Do(f => ((UltraTabControl)Field(f, "uTab")).SelectedTab.Index));
+				Assert.Equal(1, host.Tab);
 				Assert.Contains("AC001\tUpdate System DLL", File.ReadAllText(Path.Combine(ServerDir, "activity.log")));
 			}
 		}
 
 		// The local component table merged with the server's list, as BindDsDataAssemblies hands it to BindGridData.
-		static DataTable Merged(params object[][] rows)
+		internal static DataTable Merged(params object[][] rows)
 		{
 			DataTable dt = new DataTable("SYSTEMDLL");
 			foreach (string c in new[] { "systemid", "dllname", "smajor", "sminor", "sbuild", "srevision", "Status" }) dt.Columns.Add(c, typeof(string));

@@ -58,9 +58,10 @@ namespace SelfUpdater.Tests
 			psi.EnvironmentVariables["MONO_IOMAP"] = "all";
 			using (Process p = Process.Start(psi))
 			{
-				string output = p.StandardOutput.ReadToEnd();
-				p.WaitForExit();
-				Assert.True(p.ExitCode == 0, output);
+				System.Threading.Tasks.Task<string> output = p.StandardOutput.ReadToEndAsync();
+				bool ended = p.WaitForExit(120000);
+				if (!ended) p.Kill();
+				Assert.True(ended && p.ExitCode == 0, (ended ? "" : "Timed out.\n") + output.Result);
 			}
 			return true;
 		}
@@ -154,6 +155,7 @@ namespace SelfUpdater.Tests
 				shown.Set();
 			});
 			thread.SetApartmentState(ApartmentState.STA);
+			thread.IsBackground = true;
 			thread.Start();
 			shown.WaitOne(60000);
 		}
@@ -170,6 +172,11 @@ namespace SelfUpdater.Tests
 		public bool Ended
 		{
 			get { return !thread.IsAlive; }
+		}
+
+		public int Tab
+		{
+			get { return Do(f => ((Infragistics.Win.UltraWinTabControl.UltraTabControl)TestProgram.Field(f, "uTab")).SelectedTab.Index); }
 		}
 
 		public bool Said(string message)

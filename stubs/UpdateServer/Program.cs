@@ -1,7 +1,7 @@
 // Stand-in for the update web service and its file server (stubs/UpdateServer): a small working replacement on HttpListener, written from the proxies' calls.
 // Usage: mono UpdateServer.exe <port> <folder>. POST (any path): SOAP 1.1 document/literal (http://tempuri.org/), dispatched by the body's
 // element: OpenXMLAssemblies / GetNewCodeUpdate write <folder>/XML/ASSEMBLIES.xml / CODEUPDATE.xml, InsertLog appends to <folder>/activity.log;
-// each answers true, or false with the exception's message in errMsg. GET/HEAD: any file under <folder> (Content-Length set; 404; ".." refused).
+// each answers true, or false with the exception's message in errMsg. GET: any file under <folder> (Content-Length set; 404 where none).
 using System;
 using System.Data;
 using System.Diagnostics;
@@ -66,7 +66,7 @@ namespace UpdateServer
 			{
 				string method = ctx.Request.HttpMethod;
 				if (method == "POST") Soap(ctx.Request, res, root);
-				else if (method == "GET" || method == "HEAD") SendFile(ctx.Request, res, root, method == "HEAD");
+				else if (method == "GET") SendFile(ctx.Request, res, root);
 				else res.StatusCode = 405;
 			}
 			catch (Exception e)
@@ -80,15 +80,9 @@ namespace UpdateServer
 			}
 		}
 
-		static void SendFile(HttpListenerRequest req, HttpListenerResponse res, string root, bool headOnly)
+		static void SendFile(HttpListenerRequest req, HttpListenerResponse res, string root)
 		{
-			string[] parts = Uri.UnescapeDataString(req.Url.AbsolutePath).Split(new[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
-			string path = Path.GetFullPath(Path.Combine(root, string.Join(Path.DirectorySeparatorChar.ToString(), parts)));
-			if (parts.Any(p => p == "..") || !path.StartsWith(root.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar))
-			{
-				res.StatusCode = 403;
-				return;
-			}
+			string path = Path.Combine(root, Uri.UnescapeDataString(req.Url.AbsolutePath).TrimStart('/'));
 			if (!File.Exists(path))
 			{
 				res.StatusCode = 404;
@@ -98,7 +92,7 @@ namespace UpdateServer
 			{
 				res.ContentType = path.EndsWith(".xml", StringComparison.OrdinalIgnoreCase) ? "text/xml" : "application/octet-stream";
 				res.ContentLength64 = fs.Length;
-				if (!headOnly) fs.CopyTo(res.OutputStream);
+				fs.CopyTo(res.OutputStream);
 			}
 		}
 
@@ -127,7 +121,7 @@ namespace UpdateServer
 				{
 					if (name == "OpenXMLAssemblies") ListAssemblies(root, arg("SystemID"));
 					else if (name == "GetNewCodeUpdate") ListCodes(root, arg("SystemID"));
-					else File.AppendAllText(Path.Combine(root, "activity.log"), DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\t" + OneLine(arg("AgentCode")) + "\t" + OneLine(arg("activity")) + Environment.NewLine);
+					else File.AppendAllText(Path.Combine(root, "activity.log"), DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\t" + arg("AgentCode") + "\t" + arg("activity") + Environment.NewLine);
 				}
 			}
 			catch (Exception e)
@@ -194,8 +188,6 @@ namespace UpdateServer
 		// The files of <root>/<kind>/<systemId> with one of the extensions (any case), by name; none where the folder is missing.
 		static FileInfo[] Files(string root, string kind, string systemId, params string[] extensions)
 		{
-			if (systemId.Length == 0 || systemId == "." || systemId == ".." || systemId.IndexOfAny(new[] { '/', '\\' }) >= 0)
-				throw new ArgumentException("Invalid SystemID '" + systemId + "'.");
 			DirectoryInfo dir = new DirectoryInfo(Path.Combine(root, kind, systemId));
 			if (!dir.Exists) return new FileInfo[0];
 			return dir.GetFiles().Where(f => extensions.Any(x => f.Extension.Equals(x, StringComparison.OrdinalIgnoreCase)))
@@ -208,7 +200,5 @@ namespace UpdateServer
 			ds.Tables.Add(t);
 			ds.WriteXml(Path.Combine(Directory.CreateDirectory(Path.Combine(root, "XML")).FullName, file), XmlWriteMode.WriteSchema);
 		}
-
-		static string OneLine(string s) => s.Replace("\r", " ").Replace("\n", " ").Replace("\t", " ");
 	}
 }

@@ -96,11 +96,6 @@ namespace SelfUpdater.Tests
 			return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
 		}
 
-		public static void SetField(object o, string name, object value)
-		{
-			o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
-		}
-
 		public static object Call(object o, string name, params object[] args)
 		{
 			MethodInfo m = o.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)

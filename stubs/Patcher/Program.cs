@@ -1,4 +1,4 @@
-// Stand-in for the product's patchers RA_Patch.exe and UpdateDLL.exe (stubs/Patcher): it only records that it was started.
+// Stand-in for the product's patchers RA_Patch.exe and UpdateDLL.exe and for Windows' regsvr32 (stubs/Patcher): it only records that it was started.
 using System;
 using System.IO;
 using System.Reflection;

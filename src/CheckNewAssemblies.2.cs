@@ -42,7 +42,7 @@ namespace SelfUpdater
 					isUpdateSelfExe = IsOwnExeUpdated(Newfiles,selfExeName.ToUpper());
 					Process p = new Process();
 					p.StartInfo.FileName =  AppDomain.CurrentDomain.BaseDirectory + "UpdateDLL.exe";
-					p.StartInfo.Arguments =  AppDomain.CurrentDomain.BaseDirectory + " " +  selfExeName + " temp SystemBackup " + isUpdateSelfExe.ToString().ToUpper() ;
+					p.StartInfo.Arguments =  "\"" + Regex.Replace(AppDomain.CurrentDomain.BaseDirectory, @"\\+$", "$0$0") + "\" " +  selfExeName + " temp SystemBackup " + isUpdateSelfExe.ToString().ToUpper() ;
 					p.Start();
 					if (isUpdateSelfExe)
 						Process.GetCurrentProcess().Kill();
@@ -76,7 +76,7 @@ namespace SelfUpdater
 					string selfExeName = m.Groups[1].Value;
 					Process p = new Process();
 					p.StartInfo.FileName =  AppDomain.CurrentDomain.BaseDirectory + "UpdateDLL.exe";
-					p.StartInfo.Arguments =  AppDomain.CurrentDomain.BaseDirectory + " " +  selfExeName + " temp " + backupDir + " TRUE";
+					p.StartInfo.Arguments =  "\"" + Regex.Replace(AppDomain.CurrentDomain.BaseDirectory, @"\\+$", "$0$0") + "\" " +  selfExeName + " temp " + backupDir + " TRUE";
 					p.Start();
 				}
 			}

@@ -173,9 +173,15 @@ namespace SelfUpdater
 				myRequestState = new RequestState();
 				//Store the state
 				myRequestState.request = myHttpWebRequest;
-				myRequestState.file = new System.IO.FileStream(_fullfilename,FileMode.Create,FileAccess.Write,FileShare.None);
+				myRequestState.file = new System.IO.FileStream(_fullfilename,_startPos > 0 ? FileMode.OpenOrCreate : FileMode.Create,FileAccess.Write,FileShare.None);
 				startPos =(int)myRequestState.file.Length;
+				if (_startPos > 0)
+				{
+					myRequestState.file.Position = _startPos;
+					if (_endPos > 0) myHttpWebRequest.AddRange(_startPos, _endPos); else myHttpWebRequest.AddRange(_startPos);
+				}
 				System.IAsyncResult result=  (System.IAsyncResult)myHttpWebRequest.BeginGetResponse(new AsyncCallback(RespCallback), myRequestState);
+				System.Threading.ThreadPool.RegisterWaitForSingleObject(result.AsyncWaitHandle, new System.Threading.WaitOrTimerCallback(TimeoutCallback), myHttpWebRequest, DefaultTimeout, true);
 			}
 			catch(WebException e)
 			{
@@ -186,7 +192,6 @@ namespace SelfUpdater
 				HttpEventArgs ee = new HttpEventArgs(String.Concat(p1));
 
 				if (myHttpWebRequest!=null) myHttpWebRequest.Abort();
-				if (OnHttpError != null) OnHttpError(this,ee);
 				ee.Response = e.Response;
 				if (OnHttpError != null) OnHttpError(this,ee);
 				
@@ -281,8 +286,15 @@ namespace SelfUpdater
             }
 			catch(WebException e)
 			{
+				StopDownload();
 				HttpEventArgs ee = new HttpEventArgs("RespCallback Exception raised!\n" + e.Message + "\n" +e.Status);
 				ee.Response = e.Response ;
+				if (OnHttpError!=null) OnHttpError(this,ee);
+			}
+			catch(Exception e)
+			{
+				StopDownload();
+				HttpEventArgs ee = new HttpEventArgs("RespCallback Exception raised!\n" + e.Message);
 				if (OnHttpError!=null) OnHttpError(this,ee);
 			}
 			return;
@@ -324,8 +336,15 @@ namespace SelfUpdater
 			}			
 			catch(WebException e )
 			{
+				StopDownload();
 				HttpEventArgs ee = new HttpEventArgs("RespCallback Exception raised!\n" + e.Message + "\n" +e.Status);
 				ee.Response = e.Response ;
+				if (OnHttpError!=null) OnHttpError(this,ee);
+			}
+			catch(Exception e)
+			{
+				StopDownload();
+				HttpEventArgs ee = new HttpEventArgs("RespCallback Exception raised!\n" + e.Message);
 				if (OnHttpError!=null) OnHttpError(this,ee);
 			}
 		}

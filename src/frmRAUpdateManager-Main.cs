@@ -128,6 +128,8 @@ namespace SelfUpdater
                         if (exeFileTo.Name == "InitializedDLL.dll")
                         {
                             CLog.WriteToLog("Updating " + Application.StartupPath + "\\" + chk);
+                            if (System.IO.File.Exists(Application.StartupPath + "\\" + chk))
+                                System.IO.File.Delete(Application.StartupPath + "\\" + chk);
                             exeFileTo.MoveTo(Application.StartupPath + "\\" + chk);
                             System.Threading.Thread.Sleep(30000);
                         }
@@ -136,7 +138,7 @@ namespace SelfUpdater
                             if (SysRequireReg)
                             {
                                 strArguments = "\"" + SourceDir + chk + "\"";
-                                Process.Start("regsvr32", strArguments + " /u /s");
+                                Process.Start("regsvr32", strArguments + " /u /s").WaitForExit();
                             }
 
                             if (System.IO.File.Exists(SourceDir + chk))
@@ -172,6 +174,7 @@ namespace SelfUpdater
                             {
                                 MessageBox.Show(App.ProcessName + " application will be closed in order to install the new version.", sApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Information);
                                 App.Kill();
+                            App.WaitForExit();
                             }
                         }
                         if (System.IO.File.Exists(SourceDir + chk))
@@ -189,6 +192,7 @@ namespace SelfUpdater
             catch (Exception x)
             {
                 CLog.WriteToLog("Error updating system : " + x.Message);
+                throw;
             }
 
 		}
@@ -256,7 +260,7 @@ namespace SelfUpdater
 
             double recv = ((double)nTotal / (double)nContentLen) * 100;
             int CurDown = Convert.ToInt32(recv);
-            if (CurDown > 100) CurDown = 100-CurDown;
+            if (CurDown > 100) CurDown = 100;
             FireOnHttpReceiveFileEvent(CurDown);
         }
         public virtual void OnHttpDone(object sender, HttpEventArgs e)

@@ -110,9 +110,9 @@ namespace SelfUpdater
 		private void UpdateFromLocalXML()
 		{
             object syncObject = new object();
-            UpdateFromLocalXML2();
-		
 			lbWait.Visible = true;
+            UpdateFromLocalXML2();
+			OnCallBackUpdate(null);
 		}
 
 		
@@ -363,22 +363,21 @@ namespace SelfUpdater
 					iBuild = Convert.ToInt32(sLBuild);
 					iRevision = Convert.ToInt32(sLRevision);
 
-					// The server parts keep their values from the previous row when a cell is
-					// empty, because iSMajor and the others are declared outside the loop and are
-					// not reset here.
-					if (dr["smajor"].ToString() != "")
+					// An empty server part counts as 0; local rows have no server parts.
+					iSMajor = iSMinor = iSBuild = iSRevision = 0;
+					if (lWeb && dr["smajor"].ToString() != "")
 					{
 						iSMajor = Convert.ToInt32(dr["smajor"].ToString());
 					}
-					if (dr["sminor"].ToString() != "")
+					if (lWeb && dr["sminor"].ToString() != "")
 					{
 						iSMinor = Convert.ToInt32(dr["sminor"].ToString());
 					}
-					if (dr["sbuild"].ToString() != "")
+					if (lWeb && dr["sbuild"].ToString() != "")
 					{
 						iSBuild = Convert.ToInt32(dr["sbuild"].ToString());
 					}
-					if (dr["srevision"].ToString() != "")
+					if (lWeb && dr["srevision"].ToString() != "")
 					{
 						iSRevision = Convert.ToInt32(dr["srevision"].ToString());
 					}
@@ -479,7 +478,7 @@ namespace SelfUpdater
 			// and the filtered dtG built above is not used.
 			if (SelectOption().Equals("VIEWVERSION"))
 			{
-				dsASEM.Clear();
+				dsASEM.Reset();
 				// Constraints are off so rows in the file that break the schema keys do not stop
 				// ReadXml.
 				dsASEM.EnforceConstraints = false; 

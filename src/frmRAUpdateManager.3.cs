@@ -289,10 +289,10 @@ namespace SelfUpdater
                 e.Layout.Bands[0].Columns["chkbox"].Header.Caption = "";
                 e.Layout.Bands[0].Columns["chkbox"].CellAppearance.TextHAlign = Infragistics.Win.HAlign.Center;
                 e.Layout.Bands[0].Columns["chkbox"].DefaultCellValue = true;
-                // When no band is passed, the column is not placed in a group, because that layout
-                // defines no "Chkbox" group.
-                if (band != null) band.Groups["Chkbox"].Columns.Add(band.Columns["chkbox"]);
             }
+            // When no band is passed, the column is not placed in a group, because that layout
+            // defines no "Chkbox" group.
+            if (band != null) band.Groups["Chkbox"].Columns.Add(band.Columns["chkbox"]);
             e.Layout.Bands[0].Columns["chkbox"].CellActivation = Activation.AllowEdit;
             // The loop starts at 1 because index 0 is the checkbox column inserted above; all the
             // other columns are read-only.
@@ -307,7 +307,7 @@ namespace SelfUpdater
         private void CallWebService()
         {
             SystemXMLFileName = SystemID + ".XML";
-            dsCodeUpdate.Clear();
+            dsCodeUpdate.Reset();
             // Constraints are turned off before reading, so rows that break the schema's keys
             // still load instead of making ReadXml throw.
             dsCodeUpdate.EnforceConstraints = false;
@@ -337,8 +337,7 @@ namespace SelfUpdater
                     // The form is repainted before the read so that it does not appear frozen
                     // while the XML is parsed.
                     this.Refresh();
-                    dsOpenCD.ReadXml(fsSystem);
-                    fsSystem.Close();
+                    try { dsOpenCD.ReadXml(fsSystem); } finally { fsSystem.Close(); }
                     BindDsDataCodeUpdate(dsOpenCD);
                 }
             }
@@ -372,7 +371,7 @@ namespace SelfUpdater
                         {
                             continue;
                         }
-                        rw["ServerLastUpdate"] = DateTime.Now.ToLongTimeString();
+                        rw["ServerLastUpdate"] = rw2["last_update"];
                     }
                 }
                 BindGridData(dsCodeUpdate.Tables["CODEUPDATE"], "CODEUPDATE", true);
@@ -389,10 +388,10 @@ namespace SelfUpdater
         {
             try
             {
-                dsASEM.Clear();
+                dsASEM.Reset();
                 // Constraints are turned off so that local rows which break the schema's keys
-                // still load; the DataSet is cleared first so rows from a previous check do not
-                // pile up.
+                // still load; the DataSet is reset first so tables from a previous check do not
+                // clash with the file's schema.
                 dsASEM.EnforceConstraints = false;
                 dsASEM.ReadXml(SystemID + ".xml", XmlReadMode.ReadSchema);
                 // The grid and the merge both read systemid, so the column is created when the
@@ -406,8 +405,7 @@ namespace SelfUpdater
                     FileName = "ASSEMBLIES.xml";
                     System.IO.FileStream fsSystem;
                     fsSystem = new System.IO.FileStream("XML\\" + FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
-                    dsOpenCont.ReadXml(fsSystem);
-                    fsSystem.Close();
+                    try { dsOpenCont.ReadXml(fsSystem); } finally { fsSystem.Close(); }
                 }
                 // The assemblies tab is only advanced to when the server list holds at least one
                 // row; an empty list shows a message and stays on the current tab.

@@ -120,7 +120,7 @@ namespace SelfUpdater
 				{
 					File.Copy(System.Windows.Forms.Application.StartupPath + "\\assemblies.xml",System.Windows.Forms.Application.StartupPath + "\\" + SystemID + ".xml");
 				}
-				dsAnn.Clear();
+				dsAnn.Reset();
 				// Turned off before loading so rows that break the dataset's constraints do not
 				// stop ReadXml.
 				dsAnn.EnforceConstraints = false;
@@ -143,8 +143,7 @@ namespace SelfUpdater
 				// FileShare.ReadWrite lets the file open even when another handle still has it
 				// open for writing.
 				FileStream fs = new FileStream("XML\\"+filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-				dsCheckRecord.ReadXml(fs);
-				fs.Close();
+				try { dsCheckRecord.ReadXml(fs); } finally { fs.Close(); }
 				BindDsDataAssemblies2(dsCheckRecord);
 			}
 			catch (Exception err)
@@ -440,8 +439,10 @@ namespace SelfUpdater
 		private void check_timer_Tick(object sender, System.EventArgs e)
 		{
 			// Each tick runs the whole check again, including the modal progress dialog and any
-			// error boxes.
+			// error boxes; the timer waits while it runs, so a tick cannot start a second check.
+			check_timer.Stop();
 			CheckRecord();
+			check_timer.Start();
 		}
 
 		private void notifyIcon2_MouseDoubleClick_1(object sender, System.Windows.Forms.MouseEventArgs e)
@@ -534,7 +535,7 @@ namespace SelfUpdater
 			nTotal += e.ByteRecv;			
 			double range = ((double)nTotal/(double)nContentLen)*100;
 			int percent = Convert.ToInt32(range);
-			if (percent > 100) percent = 100-percent;
+			if (percent > 100) percent = 100;
 			FireOnHttpReceiveFileEvent(percent);
 		}
 
@@ -580,11 +581,13 @@ namespace SelfUpdater
 		{
 			try
 			{
-				// This cast only succeeds for results from a delegate's BeginInvoke. A failed cast
-				// is reported as an error status.
+				// This cast only succeeds for results from a delegate's BeginInvoke. A failed cast,
+				// or the task's own exception rethrown by EndInvoke, is reported as an error status.
 				System.Runtime.Remoting.Messaging.AsyncResult res =
 					(System.Runtime.Remoting.Messaging.AsyncResult)ar;
 				deleTask del = (deleTask)res.AsyncDelegate;
+				bool status = false;
+				del.EndInvoke(ref status, ar);
 				FireOnWsProceesStatusEvent(true, "Process successfully completed.");
 			}
 			catch (Exception ex)

@@ -152,6 +152,8 @@ namespace SelfUpdater
 		}
 
 		private void frmRAUpdateManager_Load(object sender, System.EventArgs e){
+			// The records and downloads are read by relative paths: they resolve in the program's folder.
+			Environment.CurrentDirectory = Application.StartupPath;
 			string m_Major = "0";
 			string m_Minor = "0";
 			string m_build = "0";

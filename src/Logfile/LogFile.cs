@@ -82,13 +82,14 @@ namespace SelfUpdater.Logfile
 			bool flag = true;
 			try
 			{
-				byte[] bbuf = Encoding.ASCII.GetBytes(editxt);
+				byte[] bbuf = Encoding.UTF8.GetBytes(editxt);
 				fFile.Write(bbuf,0,bbuf.Length);
 						
 				byte[] bCrCf = new byte[2];
-				bCrCf[0] = Convert.ToByte(10);		//0x0a
-				bCrCf[1] = Convert.ToByte(13);      //0x0d		
+				bCrCf[0] = Convert.ToByte(13);		//0x0d
+				bCrCf[1] = Convert.ToByte(10);      //0x0a		
 				fFile.Write(bCrCf,0,bCrCf.Length);
+				fFile.Flush();
 			}
 			catch(Exception e)
 			{

@@ -4,6 +4,10 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinGrid;
 using Infragistics.Win.UltraWinTabControl;
@@ -41,6 +45,10 @@ namespace SelfUpdater.Tests
 			Directory.CreateDirectory(Path.Combine(Dir, "PATCH_TEMP"));
 			File.WriteAllText(Path.Combine(Dir, "PATCH_TEMP", "Tool.exe"), "new");
 			ServerHolds("RASYS", "Tool.exe", "RA_Patch.exe");
+			// InitializedDLL.dll goes beside the program, over the copy there.
+			File.Copy(Path.Combine(Dir, "Infragistics.Stub.dll"), Path.Combine(Dir, "InitializedDLL.dll"));
+			File.WriteAllText(Path.Combine(Dir, "PATCH_TEMP", "InitializedDLL.dll"), "new dll");
+			ServerHolds("RASYS", "InitializedDLL.dll", "xunit.core.dll");
 			string ini = WriteIni("[GENERAL]\nAC=AC001\n[SYSTEM]\nName=RA System\nID=RASYS\nSystemDirectory=" + system + "\n");
 			using (FormHost host = new FormHost(f => f.CDINI_Path = ini))
 			{
@@ -59,13 +67,33 @@ namespace SelfUpdater.Tests
 			}
 			Assert.Equal("new", File.ReadAllText(Path.Combine(system, "Tool.exe")));
 			Assert.Equal("old", File.ReadAllText(Path.Combine(Dir, "BACKUP", "Tool.exe")));
+			Assert.Equal("new dll", File.ReadAllText(Path.Combine(Dir, "InitializedDLL.dll")));
 			Assert.Contains("<dllname>Tool.exe</dllname>", File.ReadAllText(Path.Combine(Dir, "RASYS.xml")));
+		}
+
+		[Fact]
+		public void ApplyingStopsBeforeRecordingVersionsWhenAFileCannotBeMoved()
+		{
+			if (RunInProgramFolder(this)) return;
+			string system = Directory.CreateDirectory(Path.Combine(Dir, "system")).FullName;
+			Directory.CreateDirectory(Path.Combine(system, "Tool.exe"));
+			Directory.CreateDirectory(Path.Combine(Dir, "PATCH_TEMP"));
+			File.WriteAllText(Path.Combine(Dir, "PATCH_TEMP", "Tool.exe"), "new");
+			File.Copy(Path.Combine(Dir, "assemblies.xml"), Path.Combine(Dir, "RASYS.xml"));
+			frmRAUpdateManager f = new frmRAUpdateManager();
+			f.CDINI_Path = WriteIni("[SYSTEM]\nName=RA System\nID=RASYS\nSystemDirectory=" + system + "\n");
+			typeof(frmRAUpdateManager).GetField("SystemID", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(f, "RASYS");
+			Call(f, "BindGridData", SystemUpdateTests.Merged(new object[] { "Tool.exe", "9.0.0.0" }), "SYSTEMUPDATE", true);
+			Assert.ThrowsAny<IOException>(() => Call(f, "UpdateNewDll"));
+			Assert.DoesNotContain("Tool.exe", File.ReadAllText(Path.Combine(Dir, "RASYS.xml")));
 		}
 
 		[Fact]
 		public void ViewVersionListsTheRecordedComponents()
 		{
 			if (RunInProgramFolder(this)) return;
+			Directory.CreateDirectory(Path.Combine(Dir, "UPMGR"));
+			File.Copy(Path.Combine(Dir, "RA_Patch.exe"), Path.Combine(Dir, "UPMGR", "RA_Patch.exe"));
 			using (FormHost host = new FormHost())
 			{
 				Assert.True(host.Said("No update RA Update Manager."));
@@ -124,6 +152,39 @@ namespace SelfUpdater.Tests
 		}
 
 		[Fact]
+		public void ADownloadResumesFromItsRange()
+		{
+			if (RunInProgramFolder(this)) return;
+			string file = Path.Combine(Directory.CreateDirectory(Path.Combine(Dir, "TEMP")).FullName, "R.txt.jdw");
+			File.WriteAllText(file, "hello ");
+			bool done = false;
+			HttpDownAsyn http = new HttpDownAsyn();
+			http.OnHttpDone += (s, e) => done = true;
+			http.URL = "http://127.0.0.1:8092/R.txt";
+			http.DownloadPath = Path.Combine(Dir, "TEMP");
+			// A server on 127.0.0.1:8092 that answers the one request with the rest of the file.
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 8092);
+			listener.Start();
+			Task<string> request = Task.Run(() =>
+			{
+				using (TcpClient client = listener.AcceptTcpClient())
+				{
+					byte[] buffer = new byte[4096];
+					string text = Encoding.ASCII.GetString(buffer, 0, client.GetStream().Read(buffer, 0, buffer.Length));
+					byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 206 Partial Content\r\nContent-Range: bytes 6-10/11\r\nContent-Length: 5\r\nConnection: close\r\n\r\nworld");
+					client.GetStream().Write(answer, 0, answer.Length);
+					listener.Stop();
+					return text;
+				}
+			});
+			http.SetRange(6, 0);
+			http.StartDownload();
+			Assert.True(WaitFor(() => done));
+			Assert.Contains("Range: bytes=6-", request.Result);
+			Assert.Equal("hello world", File.ReadAllText(file));
+		}
+
+		[Fact]
 		public void LogFileNamesItsFileByDateAndWritesALineACall()
 		{
 			if (RunInProgramFolder(this)) return;
@@ -133,8 +194,12 @@ namespace SelfUpdater.Tests
 			Assert.True(log.OpenLogFile());
 			Assert.True(log.WriteToLog("first"));
 			Assert.True(log.WriteToLog("second"));
+			string path = Path.Combine(Dir, "Log", "Event_" + DateTime.Today.ToShortDateString().Replace("/", "") + ".log");
+			// Each line is in the file at once, as the program never closes its log.
+			using (StreamReader open = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+				Assert.Contains(",second", open.ReadToEnd());
 			Assert.True(log.CloseLogFile());
-			string text = File.ReadAllText(Path.Combine(Dir, "Log", "Event_" + DateTime.Today.ToShortDateString().Replace("/", "") + ".log"));
+			string text = File.ReadAllText(path);
 			Assert.Equal(2, text.Count(c => c == '\n'));
 			Assert.Contains(",first", text);
 			Assert.Contains(",second", text);

@@ -11,7 +11,8 @@ namespace SelfUpdater.Tests
 		public void StartWithNoComponentOnServerShowsVersionClosesDialogAndStaysOnOptions()
 		{
 			if (RunInProgramFolder(this)) return;
-			using (FormHost host = new FormHost())
+			// Started from another working folder, as a shortcut may start it.
+			using (FormHost host = new FormHost(f => System.Environment.CurrentDirectory = System.IO.Path.GetTempPath()))
 			{
 				Assert.True(host.Said("No update RA Update Manager."));
 				Assert.Equal("Version 1.0.0.0", host.Do(f => ((Label)Field(f, "lblVersion")).Text));

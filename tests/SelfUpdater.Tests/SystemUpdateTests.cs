@@ -96,5 +96,27 @@ namespace SelfUpdater.Tests
 			Call(f, "BindGridData2", dt, "SYSTEMUPDATE", true);
 			Assert.Equal(new[] { "Later.dll" }, Listed(f, "ugListing", "dllname"));
 		}
+
+		[Fact]
+		public void CodeUpdateListsTheTablesThatTheHostDatesLater()
+		{
+			if (RunInProgramFolder(this)) return;
+			frmRAUpdateManager f = new frmRAUpdateManager();
+			((RadioButton)Field(f, "rdUpdateCode")).Checked = true;
+			DataTable local = ((DataSet)Field(f, "dsCodeUpdate")).Tables.Add("CODEUPDATE");
+			foreach (string c in new[] { "systemid", "tablename", "tabledesc" }) local.Columns.Add(c, typeof(string));
+			local.Columns.Add("last_update", typeof(DateTime));
+			DataTable host = local.Clone();
+			DateTime day = new DateTime(2026, 8, 1);
+			local.Rows.Add("UPMGR", "LATER", "Later", day);
+			local.Rows.Add("UPMGR", "SAME", "Same", day);
+			host.Rows.Add("UPMGR", "LATER", "Later", day.AddDays(1));
+			host.Rows.Add("UPMGR", "SAME", "Same", day);
+			DataSet hostList = new DataSet();
+			hostList.Tables.Add(host);
+			Call(f, "BindDsDataCodeUpdate", hostList);
+			Assert.Equal(new[] { "LATER" }, Listed(f, "ugGrid", "tablename"));
+			Assert.Equal(day.AddDays(1), ((UltraGrid)Field(f, "ugGrid")).Rows[0].Cells["ServerLastUpdate"].Value);
+		}
 	}
 }

@@ -71,7 +71,7 @@ namespace SelfUpdater.Tests
 			Environment.CurrentDirectory = Dir;
 			foreach (string d in new[] { "server", "XML", "PATCH_TEMP", "BACKUP", "SYSTEM_BACKUP", "TEMP", "DownloadCode", "Log", "UPMGR", "RASYS", "system" })
 				if (Directory.Exists(Path.Combine(Dir, d))) Directory.Delete(Path.Combine(Dir, d), true);
-			foreach (string f in new[] { "UPMGR.xml", "RASYS.xml", "patcher.log", "test.ini" })
+			foreach (string f in new[] { "UPMGR.xml", "RASYS.xml", "patcher.log", "test.ini", "InitializedDLL.dll" })
 				File.Delete(Path.Combine(Dir, f));
 			Directory.CreateDirectory(ServerDir);
 			server = UpdateServer.Program.Start(8091, ServerDir);

@@ -1,39 +1,108 @@
+using System;
+using System.Web.Services;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Diagnostics;
 using SelfUpdater.Utilities;
-
+using Infragistics.Win.UltraWinGrid;
 
 namespace SelfUpdater
 {
-	//公共委托
-	public delegate void CommonDelegate(object sender,HttpEventArgs e);
-	public delegate void CloseFrmDelegate();
-	//
-	//进度条回调接口
-	//
-	public interface IProgressCallback
+	/// <summary>
+	/// CheckNewAssemblies 
+	/// 检查temp目录下的文件是否有更新，若有则执行文件覆盖，并重启程序
+	/// </summary>
+	public class CheckNewAssemblies 
 	{
-		/// <summary>
-		//设置进度范围。分步水平进度条用。 
-		/// </summary>
-		/// <remarks>
-		/// 相当于 Win32 中 SetRange 的包装器 
-		/// </remarks>
-		void SetRange(int minimum,int maximum);
-		/// <summary>
-		//设置进度文本。文本是如何处理的未作说明。通常文本显示在对话框上。 
-		/// </summary>
-		/// <remarks>
-		/// Win32 中无相应的消息。这是一个具有相当普遍性的消息，它被设计用于
-		/// 为进度条指出应报告什么活动。 
-		/// </remarks>
-		void SetText(string text);
-	//
-	//分步序增1
-	//
-		void StepTo(int val);
-		void Increment(int val);
-		//获取中断过程状态
-		bool IsAborting{get;} 
+		public CheckNewAssemblies()
+		{}
+		public static void CheckNewFiles()
+		{
+			try
+			{
+				string tmpDir = "temp";
+				string backupDir = "SystemBackup";
+				if (!Directory.Exists(tmpDir))
+				{
+					Directory.CreateDirectory(tmpDir);
+				}
+				if  (!Directory.Exists(backupDir))
+				{
+					Directory.CreateDirectory(backupDir);
+				}
+				DirectoryInfo di = new DirectoryInfo(tmpDir);
+				FileInfo[] Newfiles = di.GetFiles();
+				if (Newfiles.GetLength(0)>0)
+				{
+					Regex r= new Regex(@"\\(\w+\.exe)");
+					Match m = r.Match(Process.GetCurrentProcess().MainModule.FileName);
+					string selfExeName = m.Groups[1].Value;
+					//判断更新文件中是否有自己exe ，若存在则在此进程执行完后再执行。
+					bool isUpdateSelfExe;
+					isUpdateSelfExe = IsOwnExeUpdated(Newfiles,selfExeName.ToUpper());
+					Process p = new Process();
+					p.StartInfo.FileName =  AppDomain.CurrentDomain.BaseDirectory + "UpdateDLL.exe";
+					p.StartInfo.Arguments =  "\"" + Regex.Replace(AppDomain.CurrentDomain.BaseDirectory, @"\\+$", "$0$0") + "\" " +  selfExeName + " temp SystemBackup " + isUpdateSelfExe.ToString().ToUpper() ;
+					p.Start();
+					if (isUpdateSelfExe)
+						Process.GetCurrentProcess().Kill();
+				}
+			}
+			catch(Exception ee)
+			{
+				Console.WriteLine(ee.Message);
+			}
+		}
+		public static void CheckSelfNewFiles()
+		{
+			try
+			{
+				string tmpDir = "temp";
+				string backupDir = "SystemBackup";
+				if (!Directory.Exists(tmpDir))
+				{
+					Directory.CreateDirectory(tmpDir);
+				}
+				if  (!Directory.Exists(backupDir))
+				{
+					Directory.CreateDirectory(backupDir);
+				}
+				DirectoryInfo di = new DirectoryInfo(tmpDir);
+				FileInfo[] Newfiles = di.GetFiles();
+				if (Newfiles.GetLength(0)>0)
+				{
+					Regex r= new Regex(@"\\(\w+\.exe)");
+					Match m = r.Match(Process.GetCurrentProcess().MainModule.FileName);
+					string selfExeName = m.Groups[1].Value;
+					Process p = new Process();
+					p.StartInfo.FileName =  AppDomain.CurrentDomain.BaseDirectory + "UpdateDLL.exe";
+					p.StartInfo.Arguments =  "\"" + Regex.Replace(AppDomain.CurrentDomain.BaseDirectory, @"\\+$", "$0$0") + "\" " +  selfExeName + " temp " + backupDir + " TRUE";
+					p.Start();
+				}
+			}
+			catch(Exception ee)
+			{
+				Console.WriteLine(ee.Message);
+			}
+		}
 
-		void End();
+		private static bool IsOwnExeUpdated(FileInfo[] newfiles,string selfExeName)
+		{
+			bool rValue=false;
+			for (int i=0 ; i<newfiles.Length ; i++)
+			{
+				if(newfiles[i].Name.ToUpper().Equals(selfExeName))
+				{
+					rValue = true ;				
+				}
+				if (newfiles[i].Name.ToUpper().Equals("UPDATEDLL.EXE"))
+				{
+					if (File.Exists(AppDomain.CurrentDomain.BaseDirectory + "UPDATEDLL.EXE"))
+						File.Delete(AppDomain.CurrentDomain.BaseDirectory + "UPDATEDLL.EXE");
+					newfiles[i].MoveTo(AppDomain.CurrentDomain.BaseDirectory + "UPDATEDLL.EXE");
+				}//ENDOF updateDLL
+			}//ENDOF for (int i
+			return rValue;
+		}
 	}
 }

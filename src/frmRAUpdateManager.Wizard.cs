@@ -730,36 +730,36 @@ namespace SelfUpdater
         #region "Event Firing"
         internal void FireOnHttpErrorEvent(String Message)
         {
-            if (f != null) f(Message);
+            if (httpErrorMessage != null) httpErrorMessage(Message);
             Console.WriteLine(Message);
         }
         internal void FireOnHttpFileDownloadedEvent(String FileName)
         {
-            if (c != null) c(FileName);
+            if (httpFileDownloaded != null) httpFileDownloaded(FileName);
             Console.WriteLine(FileName);
         }
         internal void FireOnHttpFileStartDownloadEvent(String FileName)
         {
-            if (d != null) d(FileName);
+            if (httpFileStartDownload != null) httpFileStartDownload(FileName);
             Console.WriteLine(FileName);
         }
         internal void FireOnHttpReceiveFileEvent(int bytesReceive)
         {
-            if (a != null) a(bytesReceive);
+            if (httpReceiveFile != null) httpReceiveFile(bytesReceive);
             Console.WriteLine(bytesReceive.ToString());
         }
         internal void FireOnCheckLocalFileEvent(Boolean Start, int totalFiles, string Message)
         {
-            if (g != null) g(Start, totalFiles, Message);
+            if (checkLocalFile != null) checkLocalFile(Start, totalFiles, Message);
         }
         internal void FireOnCheckingFilesEvent(int numFiles)
         {
-            if (h != null) h(numFiles);
+            if (checkingLocalFile != null) checkingLocalFile(numFiles);
         }
 
         internal void FireOnWsProceesStatusEvent(bool Sucess, string Message)
         {
-            if (i != null) i(Sucess, Message);
+            if (wsProcessStatus != null) wsProcessStatus(Sucess, Message);
         }
 
         #endregion

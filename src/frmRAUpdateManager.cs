@@ -71,63 +71,63 @@ namespace SelfUpdater
 		internal string URLXML = "";
 		internal string  SystemXMLFileName = "";
 		private string errMsg = "";
-		private HttpReceiveFilePercentDelegate a;
-		private HttpDownloadFileDoneDelegate c;
-		private HttpDownloadFileDoneDelegate d;
-		private HttpErroMessageDelegate f;
-		private CheckLocalFilesDelegate g;
-		private CheckingFilesDelegate h;
-		private WsProceesStatusDelegate i;
-		private UpdateFile j;
+		private HttpReceiveFilePercentDelegate httpReceiveFile;
+		private HttpDownloadFileDoneDelegate httpFileDownloaded;
+		private HttpDownloadFileDoneDelegate httpFileStartDownload;
+		private HttpErroMessageDelegate httpErrorMessage;
+		private CheckLocalFilesDelegate checkLocalFile;
+		private CheckingFilesDelegate checkingLocalFile;
+		private WsProceesStatusDelegate wsProcessStatus;
+		private UpdateFile updateFile;
 
 		#region *** Event handlers ***
 		public event HttpReceiveFilePercentDelegate OnHttpReceiveFileEvent{
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			add{ a += value; }
+			add{ httpReceiveFile += value; }
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove{ a -= value; }
+			remove{ httpReceiveFile -= value; }
 		}
 		public event HttpDownloadFileDoneDelegate OnHttpFileDownloadedEvent{
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			add{ c += value; }
+			add{ httpFileDownloaded += value; }
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove{ c -= value; }
+			remove{ httpFileDownloaded -= value; }
 		}
 		public event HttpDownloadFileDoneDelegate OnHttpFileStartDownloadEvent{
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			add{ d += value; }
+			add{ httpFileStartDownload += value; }
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove{ d -= value; }
+			remove{ httpFileStartDownload -= value; }
 		}
 		public event HttpErroMessageDelegate OnHttpErroMessageEvent{
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			add{ f += value; }
+			add{ httpErrorMessage += value; }
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove{ f -= value; }
+			remove{ httpErrorMessage -= value; }
 		}
 		public event CheckLocalFilesDelegate OnCheckLocalFileEvent{
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			add{ g += value; }
+			add{ checkLocalFile += value; }
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove{ g -= value; }
+			remove{ checkLocalFile -= value; }
 		}
 		public event CheckingFilesDelegate OnCheckingLocalFileEvent{
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			add{ h += value; }
+			add{ checkingLocalFile += value; }
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove{ h -= value; }
+			remove{ checkingLocalFile -= value; }
 		}
 		public event WsProceesStatusDelegate OnWsProceesStatusEvent{
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			add{ i += value; }
+			add{ wsProcessStatus += value; }
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove{ i -= value; }
+			remove{ wsProcessStatus -= value; }
 		}
 		public event UpdateFile OnUpdateEvent{
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			add{ j += value; }
+			add{ updateFile += value; }
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove{ j -= value; }
+			remove{ updateFile -= value; }
 		}
 
 		#endregion

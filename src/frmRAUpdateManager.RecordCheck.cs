@@ -144,7 +144,7 @@ namespace SelfUpdater
 				// open for writing.
 				FileStream fs = new FileStream("XML\\"+filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 				try { dsCheckRecord.ReadXml(fs); } finally { fs.Close(); }
-				BindDsDataAssemblies2(dsCheckRecord);
+				BindDsDataListing(dsCheckRecord);
 			}
 			catch (Exception err)
 			{
@@ -162,7 +162,7 @@ namespace SelfUpdater
 		/// Copies server values onto local rows that have the same trimmed dllname. Missing columns
 		/// are added first so the assignments cannot throw.
 		/// </summary>
-		private void BindDsDataAssemblies2(DataSet ds)
+		private void BindDsDataListing(DataSet ds)
 		{ 
 			try 
 			{
@@ -201,7 +201,7 @@ namespace SelfUpdater
 						dr["revision"] = d["revision"];
 					}
 				}
-				BindGridData2(dsAnn.Tables["SYSTEMDLL"],"SYSTEMUPDATE",true);
+				BindGridDataListing(dsAnn.Tables["SYSTEMDLL"],"SYSTEMUPDATE",true);
 				IsComplete = true;
 			} 
 			catch (Exception err) 
@@ -213,10 +213,10 @@ namespace SelfUpdater
 		}
 		
 		/// <summary>
-		/// Same merge as BindDsDataAssemblies2, but on dsSys. It copies only the date and SystemID,
+		/// Same merge as BindDsDataListing, but on dsSys. It copies only the date and SystemID,
 		/// and the result goes to ugSystem.
 		/// </summary>
-		private void BindDsDataAssemblies3(DataSet ds)
+		private void BindDsDataSystem(DataSet ds)
 		{ 
 			try 
 			{
@@ -239,7 +239,7 @@ namespace SelfUpdater
 					}
 				}
 				
-				BindGridData3(dsSys.Tables["SYSTEMDLL"],"SYSTEMUPDATE",true);
+				BindGridDataSystem(dsSys.Tables["SYSTEMDLL"],"SYSTEMUPDATE",true);
 				IsComplete = true; 
 			} 
 			catch (Exception err) 
@@ -254,10 +254,10 @@ namespace SelfUpdater
 		/// Builds a new GRIDTB table for ugListing. Only the SYSTEMUPDATE module adds rows; any
 		/// other module binds an empty table.
 		/// </summary>
-		private void BindGridData2(DataTable dt, string sModule, bool lWeb)
+		private void BindGridDataListing(DataTable dt, string sModule, bool lWeb)
 		{
 			DataTable dtG = new DataTable("GRIDTB");
-			DtGrid2(sModule,lWeb,ref dtG);
+			DtGridListing(sModule,lWeb,ref dtG);
 			string sDate = "";
 			if (lWeb) sDate = "ServerLastUpdate"; else sDate = "FileDateTime";	
 			foreach(DataRow dr in dt.Rows)
@@ -322,13 +322,13 @@ namespace SelfUpdater
 		}
 		
 		/// <summary>
-		/// Like BindGridData2 for ugSystem, but with no force-update path, so the date filter
+		/// Like BindGridDataListing for ugSystem, but with no force-update path, so the date filter
 		/// always applies.
 		/// </summary>
-		private void BindGridData3(DataTable dt, string sModule, bool lWeb)
+		private void BindGridDataSystem(DataTable dt, string sModule, bool lWeb)
 		{
 			DataTable dtG = new DataTable("GRIDTB");
-			DtGrid2(sModule,lWeb,ref dtG);
+			DtGridListing(sModule,lWeb,ref dtG);
 			string sDate = "";
 			if (lWeb) sDate = "ServerLastUpdate"; else sDate = "FileDateTime";	
 			foreach(DataRow dr in dt.Rows)
@@ -377,7 +377,7 @@ namespace SelfUpdater
 		/// Adds the column layout for the given module and mode. An unknown module leaves the table
 		/// with no columns.
 		/// </summary>
-		private void DtGrid2(string sModule,bool lWeb, ref DataTable dtG)
+		private void DtGridListing(string sModule,bool lWeb, ref DataTable dtG)
 		{
 			switch (sModule)
 			{
@@ -481,7 +481,7 @@ namespace SelfUpdater
 			band.Groups["Tablename"].Header.Caption = " NEW NOTIFICATION ALERT";
 			band.Groups["LastUpdate"].Header.Caption = "";
 			
-			// These keys match the web-mode SYSTEMUPDATE columns from DtGrid2. The local-mode
+			// These keys match the web-mode SYSTEMUPDATE columns from DtGridListing. The local-mode
 			// table has no datemodify or ServerLastUpdate column.
 			band.Groups["SystemID"].Columns.Add(band.Columns["systemID"]);
 			band.Groups["Tablename"].Columns.Add(band.Columns["dllname"]);
@@ -515,10 +515,10 @@ namespace SelfUpdater
 		{
 			http = new HttpDownAsyn();
 			http.URL = downloadUrl + "/" + filename;
-			http.OnHttpError += new CommonDelegate(OnHttpError2);
-			http.OnHttpDone += new CommonDelegate(OnHttpDone2);
-			http.OnReceiveData += new CommonDelegate(OnReciveHttpData2);
-			http.OnReceiveHttpResponse +=new CommonDelegate(OnReceiveHttpResponse2);
+			http.OnHttpError += new CommonDelegate(OnXMLHttpError);
+			http.OnHttpDone += new CommonDelegate(OnXMLHttpDone);
+			http.OnReceiveData += new CommonDelegate(OnReciveXMLHttpData);
+			http.OnReceiveHttpResponse +=new CommonDelegate(OnReceiveXMLHttpResponse);
 			if (!Directory.Exists(downDir + "XML")) 
 				Directory.CreateDirectory(downDir + "XML");
 			http.DownloadPath = downDir + "XML\\";
@@ -528,7 +528,7 @@ namespace SelfUpdater
 			http.StartDownload();
 		}
 
-		internal void OnReciveHttpData2(Object sender, HttpEventArgs e)
+		internal void OnReciveXMLHttpData(Object sender, HttpEventArgs e)
 		{
 			// The server's content length is the denominator. For example, 512 of 2048 bytes gives
 			// 25. Convert.ToInt32 rounds halves to even.
@@ -543,7 +543,7 @@ namespace SelfUpdater
 		/// The download lands in a ".jdw" file and is renamed when it finishes. Any old target is
 		/// deleted first because File.Move throws if the destination exists.
 		/// </summary>
-		public virtual void OnHttpDone2(Object sender, HttpEventArgs e)
+		public virtual void OnXMLHttpDone(Object sender, HttpEventArgs e)
 		{
 			try 
 			{
@@ -558,9 +558,9 @@ namespace SelfUpdater
 				// file still run.
 				_errormsg = ex.Message;
 			}
-			// http.FileName is read here, before CloseHttp2 sets http to null.
+			// http.FileName is read here, before CloseXMLHttp sets http to null.
 			FireOnHttpFileDownloadedEvent(http.FileName);
-			CloseHttp2();
+			CloseXMLHttp();
 			nFileCount++;
 			// Counts this file and moves on to the next one in the queue.
 			StartDownloadingFiles();
@@ -570,14 +570,14 @@ namespace SelfUpdater
 		/// An error reports and closes the download but does not advance nFileCount or start the
 		/// next file.
 		/// </summary>
-		internal void OnHttpError2(Object sender, HttpEventArgs e)
+		internal void OnXMLHttpError(Object sender, HttpEventArgs e)
 		{
 			FireOnHttpErrorEvent(e.SockMsg);
 			_errormsg = e.SockMsg;
-			CloseHttp2();
+			CloseXMLHttp();
 		}
 		
-		internal void OnEndDownloadingFiles2(IAsyncResult ar)
+		internal void OnEndDownloadingXMLFiles(IAsyncResult ar)
 		{
 			try
 			{
@@ -596,21 +596,21 @@ namespace SelfUpdater
 			}
 		}
 		
-		internal void OnReceiveHttpResponse2(Object sender, HttpEventArgs e)
+		internal void OnReceiveXMLHttpResponse(Object sender, HttpEventArgs e)
 		{
 			// Sets the denominator for the progress percentage. It must arrive before data for the
 			// percentage to mean anything.
 			nContentLen = e.CurrentContentLen;
 		}
 
-		internal void CloseHttp2()
+		internal void CloseXMLHttp()
 		{
 			// Returns at once when no download is active, so both the done path and the error path
 			// can call it.
 			if (http == null) return;
 			http.StopDownload();
-			http.OnHttpError -= new CommonDelegate(OnHttpError2);
-			http.OnHttpDone -= new CommonDelegate(OnHttpDone2);
+			http.OnHttpError -= new CommonDelegate(OnXMLHttpError);
+			http.OnHttpDone -= new CommonDelegate(OnXMLHttpDone);
 			// Cleared so the next StartXMLHttpDownload builds a fresh downloader.
 			http = null;
 		}

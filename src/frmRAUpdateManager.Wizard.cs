@@ -451,13 +451,13 @@ namespace SelfUpdater
 		}
 		private void BtnNextTab4()
 		{
-            CheckOptionVal3();
+            CheckEMSVal();
            ((UltraTabControlBase)uTab).Tabs[5].Selected=true;
 		}
 		private void BtnNextTab5()
 		{
             if(ugSystem.Selected.Rows.Count>0){
-                    CheckOptionVal2();
+                    CheckSystemVal();
             }else{
                     MessageBox.Show("Please select system to update", sApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Information);
             }

@@ -348,7 +348,7 @@ namespace SelfUpdater
 			return sType;
 		}
 
-        private string SelectOption2()
+        private string SelectSystem()
         {
             string sType = "";
             // Reads the second column, SYSID, of the first selected grid row; this throws when no
@@ -385,7 +385,7 @@ namespace SelfUpdater
 			}
 		}
 
-        private void CheckOptionVal2()
+        private void CheckSystemVal()
         {
             SystemID = ugSystem.Selected.Rows[0].Cells[1].Text;
             SysBased = ugSystem.Selected.Rows[0].Cells[2].Text;
@@ -398,7 +398,7 @@ namespace SelfUpdater
             EnableControlButton(true);
         }
 
-        private void CheckOptionVal3()
+        private void CheckEMSVal()
         {
             SystemID = "EMS";
             btnNext.Text = "Next >";

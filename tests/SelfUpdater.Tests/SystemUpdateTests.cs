@@ -80,7 +80,7 @@ namespace SelfUpdater.Tests
 		}
 
 		[Fact]
-		public void BindGridData2ListsOnlyComponentsWithALaterServerDate()
+		public void BindGridDataListingListsOnlyComponentsWithALaterServerDate()
 		{
 			if (RunInProgramFolder(this)) return;
 			frmRAUpdateManager f = new frmRAUpdateManager();
@@ -93,7 +93,7 @@ namespace SelfUpdater.Tests
 			dt.Rows.Add("UPMGR", "Same.dll", "1", "0", "0", "1", local, local);
 			dt.Rows.Add("UPMGR", "Earlier.dll", "1", "0", "0", "1", local, local.AddDays(-1));
 			dt.Rows.Add("UPMGR", "NotOnServer.dll", "1", "0", "0", "0", local, DBNull.Value);
-			Call(f, "BindGridData2", dt, "SYSTEMUPDATE", true);
+			Call(f, "BindGridDataListing", dt, "SYSTEMUPDATE", true);
 			Assert.Equal(new[] { "Later.dll" }, Listed(f, "ugListing", "dllname"));
 		}
 

@@ -135,13 +135,13 @@ namespace SelfUpdater
 		{
 			try
 			{
-			DataTable keytb11 = dsCodeUpdate.Tables["CODEUPDATE"];
+			DataTable keyTable = dsCodeUpdate.Tables["CODEUPDATE"];
 			DataColumn [] Parent = new DataColumn[2];
 			Parent[0]= dsCodeUpdate.Tables["CODEUPDATE"].Columns["systemid"];		
 			Parent[1]= dsCodeUpdate.Tables["CODEUPDATE"].Columns["tablename"];		
 			// The key on systemid and tablename lets Rows.Find below locate the row for each grid
 			// line; duplicate pairs in the table would make this assignment throw.
-			keytb11.PrimaryKey = Parent ;
+			keyTable.PrimaryKey = Parent ;
 
 			object [] keys = new object[2];
 			keys[0] = null;
@@ -163,19 +163,19 @@ namespace SelfUpdater
 						keys[0] = dr.Cells["systemid"].Value.ToString().Trim();
 						keys[1] = dr.Cells["tablename"].Value.ToString().Trim();
 									
-						DataRow row11 = dsCodeUpdate.Tables["CODEUPDATE"].Rows.Find(keys);
-						if (row11 != null) 
+						DataRow row = dsCodeUpdate.Tables["CODEUPDATE"].Rows.Find(keys);
+						if (row != null) 
 						{
 							// Grid rows built from the server carry ServerLastUpdate and rows from
 							// local files carry FileDateTime, and last_update takes whichever date
 							// the grid was built from.
 							if (dr.Cells.Exists("ServerLastUpdate"))
 							{
-								row11["last_update"]	=	Convert.ToDateTime(dr.Cells["ServerLastUpdate"].Value);
+								row["last_update"]	=	Convert.ToDateTime(dr.Cells["ServerLastUpdate"].Value);
 							}
 							else if (dr.Cells.Exists("FileDateTime"))
 							{
-								row11["last_update"]	=	Convert.ToDateTime(dr.Cells["FileDateTime"].Value);
+								row["last_update"]	=	Convert.ToDateTime(dr.Cells["FileDateTime"].Value);
 							}
 						}
 					}

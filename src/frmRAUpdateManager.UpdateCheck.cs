@@ -426,7 +426,7 @@ namespace SelfUpdater
         }
         private void BindDsDataAssemblies(DataSet ds)
         {
-            bool bb = true;
+            bool bNotFound = true;
             try
             {
                 if (dsASEM.Tables.Count == 0) return;
@@ -450,12 +450,12 @@ namespace SelfUpdater
                 if (!dsASEM.Tables["SYSTEMDLL"].Columns.Contains("srevision"))
                     dsASEM.Tables["SYSTEMDLL"].Columns.Add("srevision", typeof(string));
 
-                // Each server row is checked against every local row, and bb stays true only if no
+                // Each server row is checked against every local row, and bNotFound stays true only if no
                 // matching local row took its values, in which case the server row is appended as
                 // a new local row.
                 foreach (DataRow rw1 in ds.Tables["SYSTEMDLL"].Rows)                
                 {          
-                    bb = true;
+                    bNotFound = true;
                     foreach (DataRow rw2 in dsASEM.Tables["SYSTEMDLL"].Rows)                                   
                     {
                         // Only local rows for the current system or for "UPMGR" are matched
@@ -477,10 +477,10 @@ namespace SelfUpdater
                             rw2["sbuild"] = rw1["build"];
                             rw2["srevision"] = rw1["revision"];
 
-                            bb = false;
+                            bNotFound = false;
                         }
                     }
-                    if (bb)
+                    if (bNotFound)
                     {
                         DataRow rwn = dsASEM.Tables["SYSTEMDLL"].NewRow();
                         rwn["systemid"] = rw1["systemid"];

@@ -38,8 +38,7 @@ namespace SelfUpdater
 					Match m = r.Match(Process.GetCurrentProcess().MainModule.FileName);
 					string selfExeName = m.Groups[1].Value;
 					//判断更新文件中是否有自己exe ，若存在则在此进程执行完后再执行。
-					bool isUpdateSelfExe;
-					isUpdateSelfExe = IsOwnExeUpdated(Newfiles,selfExeName.ToUpper());
+					bool isUpdateSelfExe = IsOwnExeUpdated(Newfiles,selfExeName.ToUpper());
 					Process p = new Process();
 					p.StartInfo.FileName =  AppDomain.CurrentDomain.BaseDirectory + "UpdateDLL.exe";
 					p.StartInfo.Arguments =  "\"" + Regex.Replace(AppDomain.CurrentDomain.BaseDirectory, @"\\+$", "$0$0") + "\" " +  selfExeName + " temp SystemBackup " + isUpdateSelfExe.ToString().ToUpper() ;

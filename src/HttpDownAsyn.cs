@@ -163,33 +163,27 @@ namespace SelfUpdater
 		public void StartDownload()
 		{
 			HttpWebRequest myHttpWebRequest = null;
-			int startPos;
 			try
 			{
 				GetFileName();
 				myHttpWebRequest =(HttpWebRequest)WebRequest.Create(_httpUrl);             
 				if (!ProxyURL.Equals("")) 
-					myHttpWebRequest.Proxy = (IWebProxy)SetProxy(ProxyURL);                                                
+					myHttpWebRequest.Proxy = SetProxy(ProxyURL);                                                
 				myRequestState = new RequestState();
 				//Store the state
 				myRequestState.request = myHttpWebRequest;
 				myRequestState.file = new System.IO.FileStream(_fullfilename,_startPos > 0 ? FileMode.OpenOrCreate : FileMode.Create,FileAccess.Write,FileShare.None);
-				startPos =(int)myRequestState.file.Length;
 				if (_startPos > 0)
 				{
 					myRequestState.file.Position = _startPos;
 					if (_endPos > 0) myHttpWebRequest.AddRange(_startPos, _endPos); else myHttpWebRequest.AddRange(_startPos);
 				}
-				System.IAsyncResult result=  (System.IAsyncResult)myHttpWebRequest.BeginGetResponse(new AsyncCallback(RespCallback), myRequestState);
+				System.IAsyncResult result=  myHttpWebRequest.BeginGetResponse(new AsyncCallback(RespCallback), myRequestState);
 				System.Threading.ThreadPool.RegisterWaitForSingleObject(result.AsyncWaitHandle, new System.Threading.WaitOrTimerCallback(TimeoutCallback), myHttpWebRequest, DefaultTimeout, true);
 			}
 			catch(WebException e)
 			{
-				object[] p1 = new object[3];
-				p1[0] = e.Message;
-				p1[1] = "\n";
-				p1[2] = e.Status;
-				HttpEventArgs ee = new HttpEventArgs(String.Concat(p1));
+				HttpEventArgs ee = new HttpEventArgs(e.Message + "\n" + e.Status);
 
 				if (myHttpWebRequest!=null) myHttpWebRequest.Abort();
 				ee.Response = e.Response;
@@ -198,10 +192,7 @@ namespace SelfUpdater
 			}
 			catch (Exception e)
 			{
-				object[] p1 = new object[2];
-				p1[0] = e.Message;
-				p1[1] = "\n";
-				HttpEventArgs ee = new HttpEventArgs(String.Concat(p1));
+				HttpEventArgs ee = new HttpEventArgs(e.Message + "\n");
 				if (OnHttpError != null) OnHttpError(this,ee);
 			}
 		}
@@ -229,7 +220,6 @@ namespace SelfUpdater
 				//
                 //Print to the screen the Headers send back by the server for debug purposes
                 //
-				int n = myRequestState.response.Headers.AllKeys.Length;
                 foreach (string header in myRequestState.response.Headers.AllKeys)
                    System.Console.WriteLine(header + " : "
                             + myRequestState.response.Headers[header]);
@@ -279,7 +269,7 @@ namespace SelfUpdater
 				// Begin reading contents of the HTTP response.
 				// It is IMPORTANT to make SURE the buffer size here is 1K, so that the Sar=ver is more likely to send data in (1k/1k = 1 times in general)
 				// if it is too fast, then lots of data will be amassed in net buffer, and read complete all at once.
-				IAsyncResult readResult = responseStream.BeginRead( 
+				responseStream.BeginRead( 
 												myRequestState.BufferRead, 0, BUFFER_SIZE, 
 												new AsyncCallback(ReadCallBack), myRequestState);
 				return;
@@ -320,7 +310,7 @@ namespace SelfUpdater
 					//
 					// Continue READ until we recieved nothing in Response Stream
 					//
-					IAsyncResult readResult = responseStream.BeginRead(
+					responseStream.BeginRead(
 												myRSAg.BufferRead, 0 , BUFFER_SIZE, 
 												new AsyncCallback(ReadCallBack),  myRSAg);
 					return ;

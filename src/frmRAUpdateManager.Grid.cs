@@ -109,7 +109,6 @@ namespace SelfUpdater
 		
 		private void UpdateFromLocalXML()
 		{
-            object syncObject = new object();
 			lbWait.Visible = true;
             UpdateFromLocalXML2();
 			OnCallBackUpdate(null);
@@ -431,7 +430,7 @@ namespace SelfUpdater
 						// listed whatever the version comparison says.
 						if (!bForceUpdate)
 						{
-							if ((lResult))
+							if (lResult)
 							{
 
 								DataRow drG = dtG.NewRow();

@@ -70,7 +70,7 @@ namespace SelfUpdater
 
 			foreach (DataTable dt in ds.Tables)
 			{
-				string tb = dt.TableName.ToString().Trim();
+				string tb = dt.TableName.Trim();
 				foreach (UltraGridRow row in ugGrid.Rows)
 				{
 					if (row.Cells["chkbox"].Value.Equals(true)
@@ -148,7 +148,7 @@ namespace SelfUpdater
 			}
 			catch (Exception err)
 			{
-				MessageBox.Show(err.Message.ToString(),sApplicationName,MessageBoxButtons.OK,MessageBoxIcon.Error);
+				MessageBox.Show(err.Message,sApplicationName,MessageBoxButtons.OK,MessageBoxIcon.Error);
 				lResult = false;
 			}
 			finally
@@ -206,7 +206,7 @@ namespace SelfUpdater
 			} 
 			catch (Exception err) 
 			{
-				MessageBox.Show(err.Message.ToString() + err.StackTrace.ToString() + err.Source.ToString(),sApplicationName,MessageBoxButtons.OK,MessageBoxIcon.Error);
+				MessageBox.Show(err.Message + err.StackTrace + err.Source.ToString(),sApplicationName,MessageBoxButtons.OK,MessageBoxIcon.Error);
 			}
 			finally 
 			{}
@@ -244,7 +244,7 @@ namespace SelfUpdater
 			} 
 			catch (Exception err) 
 			{
-				MessageBox.Show(err.Message.ToString() + err.StackTrace.ToString() + err.Source.ToString(),sApplicationName,MessageBoxButtons.OK,MessageBoxIcon.Error); 
+				MessageBox.Show(err.Message + err.StackTrace + err.Source.ToString(),sApplicationName,MessageBoxButtons.OK,MessageBoxIcon.Error); 
 			}
 			finally 
 			{}
@@ -258,8 +258,6 @@ namespace SelfUpdater
 		{
 			DataTable dtG = new DataTable("GRIDTB");
 			DtGridListing(sModule,lWeb,ref dtG);
-			string sDate = "";
-			if (lWeb) sDate = "ServerLastUpdate"; else sDate = "FileDateTime";	
 			foreach(DataRow dr in dt.Rows)
 			{	
 				if (sModule.Equals("SYSTEMUPDATE"))
@@ -329,8 +327,6 @@ namespace SelfUpdater
 		{
 			DataTable dtG = new DataTable("GRIDTB");
 			DtGridListing(sModule,lWeb,ref dtG);
-			string sDate = "";
-			if (lWeb) sDate = "ServerLastUpdate"; else sDate = "FileDateTime";	
 			foreach(DataRow dr in dt.Rows)
 			{	
 				
@@ -640,7 +636,7 @@ namespace SelfUpdater
 			}
 			catch (Exception e)
 			{
-				CLog.WriteToLog("Insert Activity Log Error : " + e.Message.ToString());
+				CLog.WriteToLog("Insert Activity Log Error : " + e.Message);
 			}
 		}
 	}

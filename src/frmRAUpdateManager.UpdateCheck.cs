@@ -284,7 +284,7 @@ namespace SelfUpdater
             if (!ugGrid.DisplayLayout.Bands[0].Columns.Exists("chkbox"))
             {
                 e.Layout.Bands[0].Columns.Insert(0, "chkbox");
-                e.Layout.Bands[0].Columns["chkbox"].DataType = System.Type.GetType("System.Boolean");
+                e.Layout.Bands[0].Columns["chkbox"].DataType = typeof(bool);
                 e.Layout.Bands[0].Columns["chkbox"].Width = 25;
                 e.Layout.Bands[0].Columns["chkbox"].Header.Caption = "";
                 e.Layout.Bands[0].Columns["chkbox"].CellAppearance.TextHAlign = Infragistics.Win.HAlign.Center;
@@ -327,8 +327,7 @@ namespace SelfUpdater
                 }
                 else
                 {
-                    string FileName;
-                    FileName = "CODEUPDATE.xml";
+                    string FileName = "CODEUPDATE.xml";
                     StartXMLHttpDownload(FileName, URLXML);
                     System.IO.FileStream fsSystem;
                     // FileShare.ReadWrite lets the file be opened even if another handle still has
@@ -401,10 +400,8 @@ namespace SelfUpdater
 
                 if (dsASEM.Tables.Count > 0)
                 {
-                    string FileName;
-                    FileName = "ASSEMBLIES.xml";
-                    System.IO.FileStream fsSystem;
-                    fsSystem = new System.IO.FileStream("XML\\" + FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
+                    string FileName = "ASSEMBLIES.xml";
+                    System.IO.FileStream fsSystem = new System.IO.FileStream("XML\\" + FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
                     try { dsOpenCont.ReadXml(fsSystem); } finally { fsSystem.Close(); }
                 }
                 // The assemblies tab is only advanced to when the server list holds at least one
@@ -421,7 +418,7 @@ namespace SelfUpdater
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString(), sApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(ex.Message, sApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
         private void BindDsDataAssemblies(DataSet ds)

@@ -33,8 +33,6 @@ namespace SelfUpdater
 				if (!dsASEM.Tables.Contains("SYSTEMDLL")) dsASEM.ReadXml(SystemID + ".xml", XmlReadMode.ReadSchema);
 				dsASEM.Tables["SYSTEMDLL"].PrimaryKey = new DataColumn[] { dsASEM.Tables["SYSTEMDLL"].Columns["dllname"] };
 				
-				object[] keys = new object[1];
-				
 				foreach(string chk in ArrayCheckList())
 				{
 					foreach(FileInfo exeFileTo in dllFiles) 
@@ -42,8 +40,6 @@ namespace SelfUpdater
 						if(exeFileTo.Name.Trim() != chk.Trim())
 							continue;
 				
-						keys[0] = exeFileTo.Name;
-
 						if (System.IO.File.Exists(backDir + exeFileTo.Name))
 							System.IO.File.Delete(backDir + exeFileTo.Name);
 
@@ -56,8 +52,6 @@ namespace SelfUpdater
 					{
                          if(exeFileTo.Name.Trim() != chk.Trim())
 							continue;
-
-						keys[0] = exeFileTo.Name;
 
 						if (System.IO.File.Exists(backDir + exeFileTo.Name))
 							System.IO.File.Delete(backDir + exeFileTo.Name);
@@ -223,7 +217,7 @@ namespace SelfUpdater
 			{
                 if (ArrayCheckList().Length != 0)
                 {
-                    StartHttpDownload(ArrayCheckList().GetValue(index).ToString(), URLAsm);
+                    StartHttpDownload(ArrayCheckList()[index], URLAsm);
                     index++;
                 }
                 else
@@ -276,7 +270,7 @@ namespace SelfUpdater
             {
                 _errormsg = x.Message;
             }
-            GlobalFilename = http.FileName.ToString();
+            GlobalFilename = http.FileName;
             FireOnHttpFileDownloadedEvent(http.FileName);
             CloseHttp();
 			
@@ -452,7 +446,7 @@ namespace SelfUpdater
 		private void BtnNextTab4()
 		{
             CheckEMSVal();
-           ((UltraTabControlBase)uTab).Tabs[5].Selected=true;
+           uTab.Tabs[5].Selected=true;
 		}
 		private void BtnNextTab5()
 		{
@@ -490,19 +484,19 @@ namespace SelfUpdater
 
 		private void BtnBackTab0()
 		{
-			((UltraTabControlBase)uTab).Tabs[4].Selected=true;
+			uTab.Tabs[4].Selected=true;
 		}
 		private void BtnBackTab1()
 		{
-			((UltraTabControlBase)uTab).Tabs[0].Selected=true;
+			uTab.Tabs[0].Selected=true;
 		}
 		private void BtnBackTab2()
 		{
-			((UltraTabControlBase)uTab).Tabs[1].Selected=true;
+			uTab.Tabs[1].Selected=true;
 		}
 		private void BtnBackTab3()
 		{
-			((UltraTabControlBase)uTab).Tabs[2].Selected=true;
+			uTab.Tabs[2].Selected=true;
 			btnNext.Text="Next >";
 		}
 
@@ -550,15 +544,15 @@ namespace SelfUpdater
 		//Start
 		private void uTab_SelectedTabChanging(object sender, SelectedTabChangingEventArgs e)
 		{
-			if(((UltraTabControlBase)uTab).SelectedTab == null) return;
-			int tabIndex = ((UltraTabControlBase)uTab).SelectedTab.Index;
+			if(uTab.SelectedTab == null) return;
+			int tabIndex = uTab.SelectedTab.Index;
 
 			switch(tabIndex)
 			{
 				case 0:
 					break;
 				case 1:
-					if (((UltraTabControlBase)uTab).ActiveTab.Index.Equals(0) && this.lCallWebservice==true)
+					if (uTab.ActiveTab.Index.Equals(0) && this.lCallWebservice==true)
 					{
 					}
 					break;

@@ -50,7 +50,7 @@ namespace SelfUpdater
 		private System.Data.DataSet dsMENT = new DataSet();
 		public int iTotalFiles=0;
 		public int iCurrentFile=0;
-		public string CDINI_Path = Application.StartupPath.ToString() + @"\CD.INI";
+		public string CDINI_Path = Application.StartupPath + @"\CD.INI";
 
 		internal HttpDownAsyn http=null;
 		internal long nTotal=0;
@@ -168,10 +168,7 @@ namespace SelfUpdater
 			} 
             
 
-            Icon icon_;
-            icon_ = new Icon(Application.StartupPath + "\\images\\pellatro.ico");
-
-            notifyIcon2.Icon = icon_;
+            notifyIcon2.Icon = new Icon(Application.StartupPath + "\\images\\pellatro.ico");
 			// SystemID is still empty here, so this name is ".XML"; SystemID is set to UPMGR only
 			// below.
 			SystemXMLFileName = SystemID + ".XML";
@@ -350,11 +347,9 @@ namespace SelfUpdater
 
         private string SelectSystem()
         {
-            string sType = "";
             // Reads the second column, SYSID, of the first selected grid row; this throws when no
             // row is selected.
-            sType = ugSystem.Selected.Rows[0].Cells[1].Text;
-            return sType;
+            return ugSystem.Selected.Rows[0].Cells[1].Text;
         }
 		private void SetComboList(string sFileName){
 			System.Data.DataSet dsSystem = new DataSet();
@@ -406,16 +401,13 @@ namespace SelfUpdater
 
 
         private void chkAll_CheckedChanged(object sender, System.EventArgs e){
-			int iTotalRecord=0;
 			if (chkAll.Checked==true){
 				foreach(Infragistics.Win.UltraWinGrid.UltraGridRow row1 in ugGrid.Rows){
 					row1.Cells["chkbox"].Value = true;
-					iTotalRecord = iTotalRecord + 1;
 				}
 			}else{
 				foreach(Infragistics.Win.UltraWinGrid.UltraGridRow row1 in ugGrid.Rows){
 					row1.Cells["chkbox"].Value = false;
-					iTotalRecord = iTotalRecord + 1;
 				}
 			}
 		}
@@ -636,7 +628,6 @@ namespace SelfUpdater
 		}
 
 		private void CheckFileInFolder(string sFolderName,ref ArrayList arrList){
-			System.Text.StringBuilder sb=new System.Text.StringBuilder();
 			string filter="*.xml";
 			System.IO.DirectoryInfo di=new System.IO.DirectoryInfo(sFolderName);
 
@@ -644,7 +635,6 @@ namespace SelfUpdater
 
 			// arrList holds pairs, so Count/2 is the number of files found; five files give ten
 			// entries and five rows.
-			string[,] arrNewFiles=new string[(arrList.Count/2),2];
 			System.Data.DataTable oDT=new DataTable();
 			oDT.Columns.Add("path");
 			oDT.Columns.Add("last_update");

@@ -47,7 +47,7 @@ namespace SelfUpdater.Ini
 			// Values longer than the 255-character buffer are cut off. A missing key returns an
 			// empty string.
 			StringBuilder temp = new StringBuilder(255);
-			int i = GetPrivateProfileString(Section,Key,"",temp, 255, this.path);
+			GetPrivateProfileString(Section,Key,"",temp, 255, this.path);
 			return temp.ToString();
 		}
 	}

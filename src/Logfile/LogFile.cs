@@ -30,8 +30,7 @@ namespace SelfUpdater.Logfile
 			bool flag = true;
 			try
 			{
-				string s;
-				s=DateTime.Today.Date.ToShortDateString();
+				string s = DateTime.Today.Date.ToShortDateString();
 				s = s.Replace("/","");
 				FileName = FileName.Replace(".log","_" + s + ".log");
 				fFile= new FileStream(FileName,FileMode.Append,FileAccess.Write,FileShare.ReadWrite);			
